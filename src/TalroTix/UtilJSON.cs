@@ -1,0 +1,26 @@
+using UnityEngine;
+
+namespace TalroTix
+{
+	public class UtilJSON
+	{
+		public static Type LoadResource<Type>(string pathResouce) where Type : class
+		{
+			// string 跨ぐ
+			Type data = null;
+			try
+			{
+				// A missing resource makes ToString throw on null. The error is swallowed and null
+				// is returned.
+				data = JsonUtility.FromJson<Type>(Resources.Load<TextAsset>(pathResouce).ToString());
+			}
+			// https://stackoverflow.com/questions/15572270/how-to-catch-this-exception-when-deserializing-json-text-into-c-sharp-object
+			catch (System.Exception e)
+			{
+				string err = e.Message; 
+			}
+
+			return data;
+		}
+	}
+}
