@@ -10,7 +10,7 @@ namespace EllaVik
 	/// Static helpers shared by the UI. ScreenW and ScreenH are the 1920x1080 reference size used
 	/// by the canvas scaler, the blockers, text measuring and the aspect conversions.
 	/// </summary>
-	public class UtilUI
+	public static class UtilUI
 	{
 
 		// constant
@@ -146,7 +146,7 @@ namespace EllaVik
 			
 			return canvas;
 		}
-		public static Canvas GetParentCanvas<Type>(Type component) where Type : MonoBehaviour
+		public static Canvas GetParentCanvas<Type>(this Type component) where Type : MonoBehaviour
 		{
 			return component.gameObject.GetComponentInParent<Canvas>();
 		}

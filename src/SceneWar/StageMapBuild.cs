@@ -134,10 +134,10 @@ namespace SceneWar
             // The mask covers the full screen, so tiles that scroll outside it are clipped.
             Game.Holder.UITilemap.AddRectMask(0, 0, screenW, screenH);
             new GameObject("ImageBG").AddComponent<EllaVik.UIBG>().Init("CanvasBG","Image/UIParts/tile", 0, 0, screenW, screenH);
-            new GameObject("UIStageUnitInfo").AddComponent<SceneWar.UIStageUnitInfo>().Init(StageMapBuild.s_uiCanvasName);
+            new GameObject("UIStageUnitInfo").AddComponent<UIStageUnitInfo>().Init(StageMapBuild.s_uiCanvasName);
             new GameObject("UIImageButtonMenu").AddComponent<SceneCummon.UIImageButtonMenu>()
                 .Init(StageMapBuild.s_uiCanvasName, SceneCummon.UIImageButtonMenu.PosRightBottom);
-            new GameObject("UIStageMiniMap").AddComponent<SceneWar.UIStageMiniMap>().Init(StageMapBuild.s_uiCanvasName);
+            new GameObject("UIStageMiniMap").AddComponent<UIStageMiniMap>().Init(StageMapBuild.s_uiCanvasName);
         }
         /// <summary>
         /// ユニット情報を更新して表示する
@@ -149,7 +149,7 @@ namespace SceneWar
             // stay the same.
             Canvas canvas = EllaVik.UtilUI.FindFromRoot<Canvas>(StageMapBuild.s_uiCanvasName);
             Transform tr = canvas.transform.Find("UIStageUnitInfo");
-            SceneWar.UIStageUnitInfo uiUnitInfo = tr.GetComponent<SceneWar.UIStageUnitInfo>();
+            UIStageUnitInfo uiUnitInfo = tr.GetComponent<UIStageUnitInfo>();
             uiUnitInfo.Show(index);
         }
         /// <summary>
@@ -159,7 +159,7 @@ namespace SceneWar
         {
             Canvas canvas = EllaVik.UtilUI.FindFromRoot<Canvas>(StageMapBuild.s_uiCanvasName);
             Transform tr = canvas.transform.Find("UIStageUnitInfo");
-            SceneWar.UIStageUnitInfo uiUnitInfo = tr.GetComponent<SceneWar.UIStageUnitInfo>();
+            UIStageUnitInfo uiUnitInfo = tr.GetComponent<UIStageUnitInfo>();
             uiUnitInfo.Hide();
         }
         public static void ShowButtonMenu()

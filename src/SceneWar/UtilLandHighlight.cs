@@ -1,7 +1,6 @@
 using Cysharp.Threading.Tasks;
 using Game;
 using System.Collections.Generic;
-using TileMap;
 using UnityEngine;
 
 /// <summary>

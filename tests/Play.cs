@@ -1,0 +1,61 @@
+// Test helper: starts the game as the player does, on a fresh data folder, and finds what is on screen.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Play
+{
+    static Play() => Player.Tables.Register();
+
+    /// <summary>A fresh data folder (no SaveData) and the user data loaded from it, then the scene.</summary>
+    public static string Start(string scene, string dataDir = null)
+    {
+        dataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(dataDir, "src"));
+        Application.dataPath = Path.Combine(dataDir, "src");
+        Game.Holder.UserData = new Game.UserData();
+        Game.Holder.UserData.Load();
+        Engine.LoadSceneNow(scene);
+        Engine.Wait(1);
+        return dataDir;
+    }
+
+    /// <summary>The centre, on screen, of the active object whose Text (or TMP text) reads label.</summary>
+    public static Vector2 Label(string label)
+    {
+        foreach (GameObject root in Engine.AllRoots())
+        {
+            foreach (Component c in root.GetComponentsInChildren<Component>())
+            {
+                string text = (c as Text)?.text ?? (c as TMPro.TMP_Text)?.text;
+                if (text == label) return Centre(c.transform);
+            }
+        }
+        throw new Xunit.Sdk.XunitException("no label " + label + " on screen:\n" + Player.Program.Tree());
+    }
+
+    public static bool Shows(string label)
+    {
+        try { Label(label); return true; } catch (Xunit.Sdk.XunitException) { return false; }
+    }
+
+    public static Vector2 Centre(Transform t)
+    {
+        var c = new Vector3[4];
+        ((RectTransform)t).GetWorldCorners(c);
+        return RectTransformUtility.WorldToScreenPoint(null, (c[0] + c[2]) / 2);
+    }
+
+    public static void Click(string label, float waitSeconds = 1)
+    {
+        Engine.Click(Label(label));
+        Engine.Wait(waitSeconds);
+    }
+
+    public static string Lang(string key) => Game.UtilLang.Find(key);
+}
