@@ -58,4 +58,32 @@ public static class Play
     }
 
     public static string Lang(string key) => Game.UtilLang.Find(key);
+
+    /// <summary>A fresh start in English, then the battle of a field, as the story's end would begin it.</summary>
+    public static string StartWar(string fieldId)
+    {
+        string dir = Start(SceneTitle.SceneTitle.Path);
+        Click("English");
+        Game.Holder.UserData.Global.SelFieldId = fieldId;
+        Game.Holder.UserData.Global.SceneStateNow = Game.UserDataGlobal.SceneStateWar;
+        Engine.LoadSceneNow(SceneWar.SceneWar.Path);
+        Engine.Wait(3);
+        return dir;
+    }
+
+    /// <summary>The screen point of a map cell.</summary>
+    public static Vector2 Cell(int x, int y)
+    {
+        Vector3 world = Game.Holder.UITilemap.GetCellCenterWorldPer(x, y);
+        return RectTransformUtility.WorldToScreenPoint(null, world);
+    }
+
+    public static void ClickCell(Vector2Int cell, float waitSeconds = 1)
+    {
+        Engine.Click(Cell(cell.x, cell.y));
+        Engine.Wait(waitSeconds);
+    }
+
+    public static int Phase => Game.Holder.UserData.StageState.Phase;
+
 }

@@ -265,6 +265,8 @@ namespace UnityEngine
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
+            // A transform cannot become its own ancestor; Unity leaves the tree as it is.
+            for (Transform a = p; a != null; a = a._parent) { if (a == this) return; }
             if (p == _parent) return;
             var before = Engine.ActiveStates(gameObject);
             Vector3 world = position, scale = lossyScale;

@@ -17,6 +17,18 @@ namespace UnityEngine
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType) => Fields(objectType).Cast<MemberInfo>().ToList();
 
+            /// <summary>As Unity does, a class without a parameterless constructor is made without calling one.</summary>
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                JsonObjectContract contract = base.CreateObjectContract(objectType);
+                if (objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+                {
+                    contract.DefaultCreator = () => Create(objectType);
+                    contract.DefaultCreatorNonPublic = false;
+                }
+                return contract;
+            }
+
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
             {
                 JsonProperty p = base.CreateProperty(member, memberSerialization);
@@ -35,6 +47,9 @@ namespace UnityEngine
                 }
             }
         }
+
+        static object Create(Type t) => t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+            ? Activator.CreateInstance(t, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(t);
 
         static bool Serializable(Type t)
         {
@@ -83,9 +98,9 @@ namespace UnityEngine
             {
                 object v = f.GetValue(obj);
                 Type ft = f.FieldType;
-                if (v == null && ft.IsClass && ft != typeof(string) && !ft.IsArray && !ft.IsGenericType && ft.GetConstructor(Type.EmptyTypes) != null)
+                if (v == null && ft.IsClass && ft != typeof(string) && !ft.IsArray && !ft.IsGenericType)
                 {
-                    v = Activator.CreateInstance(ft);
+                    v = Create(ft);
                     f.SetValue(obj, v);
                 }
                 if (!(v is string) && v != null && !ft.IsPrimitive && !ft.IsEnum) FillNested(v);

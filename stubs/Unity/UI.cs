@@ -11,13 +11,9 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
-        static int s_created;
-        internal readonly int createdOrder = ++s_created;
         public RenderMode renderMode;
         public Camera worldCamera;
         public int sortingOrder;
-
-        internal bool isRoot => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
     }
 
     public class CanvasGroup : Behaviour
@@ -135,7 +131,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The top-most raycast target under a screen point: canvas sortingOrder first, then drawing order.</summary>
+        /// <summary>The top-most raycast target under a screen point, among the canvases with a GraphicRaycaster:
+        /// canvas sortingOrder first, then drawing order within a canvas; between canvases of the same order the
+        /// earlier raycaster's hit comes first, as in Unity's EventSystem.</summary>
         public static GameObject RaycastTop(Vector2 screen) => RaycastAll(screen).FirstOrDefault()?.gameObject;
 
         public static List<Graphic> RaycastAll(Vector2 screen)
@@ -144,15 +142,16 @@ namespace UnityEngine
             var hits = new List<(Graphic g, int order, int canvas, int depth)>();
             foreach (var (g, canvas, depth) in DrawOrder())
             {
-                if (!g.raycastTarget) continue;
+                GraphicRaycaster raycaster = canvas.GetComponent<GraphicRaycaster>();
+                if (!g.raycastTarget || raycaster == null || !raycaster.enabled) continue;
                 var c = new Vector3[4];
                 g.rectTransform.GetWorldCorners(c);
                 if (world.x >= Math.Min(c[0].x, c[2].x) && world.x <= Math.Max(c[0].x, c[2].x) && world.y >= Math.Min(c[0].y, c[2].y) && world.y <= Math.Max(c[0].y, c[2].y))
                 {
-                    hits.Add((g, canvas.sortingOrder, canvas.createdOrder, depth));
+                    hits.Add((g, canvas.sortingOrder, raycaster.createdOrder, depth));
                 }
             }
-            return hits.OrderByDescending(h => h.order).ThenByDescending(h => h.canvas).ThenByDescending(h => h.depth).Select(h => h.g).ToList();
+            return hits.OrderByDescending(h => h.order).ThenBy(h => h.canvas).ThenByDescending(h => h.depth).Select(h => h.g).ToList();
         }
 
         /// <summary>The graphics that would be drawn, each with its root canvas and its depth in drawing order.</summary>
@@ -263,6 +262,7 @@ namespace UnityEngine.UI
         }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class RectMask2D : Behaviour
     {
         public Vector4 padding;
@@ -270,6 +270,7 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => (RectTransform)transform;
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : Behaviour
     {
         public RectTransform content;
@@ -277,6 +278,7 @@ namespace UnityEngine.UI
         public bool horizontal = true, vertical = true;
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class ContentSizeFitter : Behaviour
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
@@ -292,5 +294,9 @@ namespace UnityEngine.UI
         public ScreenMatchMode screenMatchMode;
     }
 
-    public class GraphicRaycaster : Behaviour { }
+    public class GraphicRaycaster : Behaviour
+    {
+        static int s_created;
+        internal readonly int createdOrder = ++s_created;
+    }
 }
