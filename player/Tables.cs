@@ -13,6 +13,9 @@ namespace Player
 
         public static void Register()
         {
+            // The file dialogs of the menu must not put Windows Forms' own SynchronizationContext on the
+            // loop's thread: the game's awaits go on in the player loop, as in Unity.
+            System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
             Scene(SceneTitle.SceneTitle.Path, () => Root<SceneTitle.SceneTitle>("SceneTitle"));
             Scene(SceneWorld.SceneWorld.Path, () => Root<SceneWorld.SceneWorld>("SceneWorld"));
             Scene(SceneStory.SceneStory.Path, () => Root<SceneStory.SceneStory>("SceneStory"));

@@ -18,6 +18,7 @@ public static class Play
         dataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(dataDir, "src"));
         Application.dataPath = Path.Combine(dataDir, "src");
+        Screen.SetResolution(1920, 1080, true);
         Game.Holder.UserData = new Game.UserData();
         Game.Holder.UserData.Load();
         Engine.LoadSceneNow(scene);

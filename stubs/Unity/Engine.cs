@@ -33,7 +33,7 @@ namespace UnityEngine
         /// <summary>Raised once a frame, after Update, on the loop's thread (UniTask's timers hang here).</summary>
         public static event Action Tick;
         /// <summary>True once Application.Quit has been called.</summary>
-        public static bool QuitRequested { get; internal set; }
+        public static bool QuitRequested { get; set; }
         /// <summary>The URLs Application.OpenURL was asked to open, oldest first.</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
         /// <summary>Where Resources.Load reads from: the checkout's src/Resources.</summary>
@@ -41,7 +41,7 @@ namespace UnityEngine
 
         internal static string FindCheckout()
         {
-            for (DirectoryInfo d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
+            for (DirectoryInfo d = new DirectoryInfo(Path.GetDirectoryName(typeof(Engine).Assembly.Location)); d != null; d = d.Parent)
             {
                 if (Directory.Exists(Path.Combine(d.FullName, "src", "Resources"))) return d.FullName;
             }
