@@ -85,6 +85,20 @@ public static class Play
         Engine.Wait(waitSeconds);
     }
 
+    /// <summary>Lets the game run until done() holds, clicking through story messages and closing dialogs on the way.</summary>
+    public static void RunUntil(Func<bool> done, float maxSeconds = 120)
+    {
+        for (float t = 0; t < maxSeconds && !done(); t += 0.5f)
+        {
+            if (GameObject.Find("Canvas/UIStory/Clickable") != null) Engine.Click(new Vector2(960, 540));
+            else if (Shows(Lang(Game.AppLangKey.DialogItemClose))) Engine.Click(Label(Lang(Game.AppLangKey.DialogItemClose)));
+            Engine.Wait(0.5f);
+        }
+        Assert.True(done(), "the game did not get there:\n" + Player.Program.Tree());
+    }
+
+    public static string SceneName => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+
     public static int Phase => Game.Holder.UserData.StageState.Phase;
 
 }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Game;
 using SceneWar;
@@ -9,18 +10,15 @@ public class WarTests
     static int FirstUnit(bool user) => Enumerable.Range(0, Holder.GetUserUnitLen()).First(i => Holder.GetUnitPlayerIsUser(i) == user);
     static Vector2Int Pos(int i) => new Vector2Int(Holder.GetUnitMapX(i), Holder.GetUnitMapY(i));
     static int Distance(Vector2Int a, Vector2Int b) => System.Math.Abs(a.x - b.x) + System.Math.Abs(a.y - b.y);
+    static bool UserTurnAgain() => Holder.UserData.StageState.Player == UserDataStageState.PlayerUser && Play.Phase == UserDataStageState.PhaseSelMapUnit;
 
-    [Fact]
-    public void UserUnitMovesAttacksAndTheComputerTakesItsTurn()
+    /// <summary>The first user unit moves next to an enemy and attacks it; returns that enemy's cell.</summary>
+    static Vector2Int MoveAndAttack()
     {
-        Play.StartWar("field1");
-        Assert.Equal(UserDataStageState.PhaseSelMapUnit, Play.Phase);
-
         int unit = FirstUnit(true);
         Play.ClickCell(Pos(unit));
         Assert.Equal(UserDataStageState.PhaseSelMapMove, Play.Phase);
 
-        // Move to the candidate cell nearest an enemy.
         var cells = UtilMap.GenCanMapList(UtilMap.DeselectOtherUnit(UtilMap.GenSelUnitCanMoveMap()));
         var enemies = Enumerable.Range(0, Holder.GetUserUnitLen()).Where(i => !Holder.GetUnitPlayerIsUser(i)).Select(Pos).ToList();
         Vector2Int to = cells.OrderBy(c => enemies.Min(e => Distance(c, e))).First();
@@ -32,11 +30,87 @@ public class WarTests
         var action = Holder.GetResolveUnitActionList(unit).First(a => a.Type == AppDataUnitAction.TypeAttack);
         Play.Click(action.Name.Get());
         Assert.Equal(UserDataStageState.PhaseSelMapAction, Play.Phase);
-        var range = UtilMap.GenCanMapList(UtilMap.GenCanRangeMap());
-        int target = Holder.FindUnitIndexFromMapPos(enemy.x, enemy.y);
-        int hp = Holder.GetUnitHp(target);
-        Assert.Contains(enemy, range);
-        Play.ClickCell(enemy, 10);
-        Assert.True(Holder.FindUnitIndexFromMapPos(enemy.x, enemy.y) == -1 || Holder.GetUnitHp(Holder.FindUnitIndexFromMapPos(enemy.x, enemy.y)) < hp);
+        Assert.Contains(enemy, UtilMap.GenCanMapList(UtilMap.GenCanRangeMap()));
+        Play.ClickCell(enemy, 1);
+        return enemy;
+    }
+
+    [Fact]
+    public void UserTurnMovesAndAttacksThenEndTurnHandsOverToTheComputer()
+    {
+        Play.StartWar("field1");
+        Assert.Equal(UserDataStageState.PhaseSelMapUnit, Play.Phase);
+        int target = -1, hp = 0;
+        Vector2Int enemy = default;
+        enemy = MoveAndAttack();
+        target = Holder.FindUnitIndexFromMapPos(enemy.x, enemy.y);
+        hp = Holder.GetUnitHp(target);
+        Play.RunUntil(() => Play.Phase == UserDataStageState.PhaseSelMapUnit);
+        int now = Holder.FindUnitIndexFromMapPos(enemy.x, enemy.y);
+        Assert.True(now == -1 || Holder.GetUnitHp(now) < hp);
+        Assert.True(Holder.GetUnitIsActionEnd(FirstUnit(true)));
+
+        // Menu > End turn: the rest defend, the computer moves, then the user's turn comes again.
+        Engine.Click(Player.Program.Centre("Canvas/UIImageButtonMenu"));
+        Engine.Wait(1);
+        Play.Click(Play.Lang(AppLangKey.Menu_DialogItemFinishPlayer));
+        Play.Click(Play.Lang(AppLangKey.DialogItemYes));
+        Play.RunUntil(() => Holder.UserData.StageState.Player == UserDataStageState.PlayerCom);
+        Play.RunUntil(UserTurnAgain);
+        Assert.All(Enumerable.Range(0, Holder.GetUserUnitLen()).Where(Holder.GetUnitPlayerIsUser), i => Assert.False(Holder.GetUnitIsActionEnd(i)));
+    }
+
+    [Fact]
+    public void WinningMarksTheFieldWonAddsItsUnitAndPlaysTheWinStory()
+    {
+        Play.StartWar("field1");
+        SceneCummon.MenuDialog.ForceWarWin();
+        Engine.Wait(1);
+        Assert.True(Play.Shows(Play.Lang(AppLangKey.War_ProcOneUnitEnd_EndWinAllUnit)));
+        Play.RunUntil(() => Play.SceneName == SceneStory.SceneStory.Name);
+        Assert.Equal(UserDataGlobal.SceneStateStoryWin, Holder.UserData.Global.SceneStateNow);
+        Assert.True(Holder.UserData.Global.GetField("field1").IsWin);
+        Assert.Contains("cleric", Holder.UserData.Global.JoinUnit);
+        Play.RunUntil(() => Play.SceneName == SceneWorld.SceneWorld.Name);
+        Assert.NotNull(GameObject.Find("CanvasFront/Fieldfield2"));
+    }
+
+    [Fact]
+    public void LosingPlaysTheLoseStoryAndLeadsBackToTheWorld()
+    {
+        Play.StartWar("field1");
+        SceneCummon.MenuDialog.ForceWarLose();
+        Engine.Wait(1);
+        Assert.True(Play.Shows(Play.Lang(AppLangKey.War_ProcOneUnitEnd_EndLoseAllUnit)));
+        Play.RunUntil(() => Play.SceneName == SceneStory.SceneStory.Name);
+        Assert.Equal(UserDataGlobal.SceneStateStoryLose, Holder.UserData.Global.SceneStateNow);
+        Assert.False(Holder.UserData.Global.GetField("field1")?.IsWin ?? false);
+        Play.RunUntil(() => Play.SceneName == SceneWorld.SceneWorld.Name);
+    }
+
+    [Fact]
+    public void ARestartAfterAUnitHasActedResumesTheBattleWithTheUnitsWhereTheyWere()
+    {
+        string dir = Play.StartWar("field1");
+        Vector2Int enemy = MoveAndAttack();
+        Play.RunUntil(() => Play.Phase == UserDataStageState.PhaseSelMapUnit);
+        Vector2Int moved = Pos(FirstUnit(true));
+
+        Play.Start(SceneTitle.SceneTitle.Path, dir);
+        Play.Click("【 START 】", 3);
+        Assert.Equal(SceneWar.SceneWar.Name, Play.SceneName);
+        Assert.Equal(UserDataStageState.PhaseSelMapUnit, Play.Phase);
+        Assert.Equal(moved, Pos(FirstUnit(true)));
+        Assert.True(Holder.GetUnitIsActionEnd(FirstUnit(true)));
+    }
+
+    [Fact]
+    public void GeneratedStageIsBuiltFromAutoGenAndSaved()
+    {
+        string dir = Play.StartWar("field2");
+        Assert.Equal(UserDataStageState.PhaseSelMapUnit, Play.Phase);
+        Assert.True(File.Exists(Path.Combine(dir, "SaveData", "auto_data_map.json")));
+        Assert.True(File.Exists(Path.Combine(dir, "SaveData", "auto_data_unit.json")));
+        Assert.Contains(Enumerable.Range(0, Holder.GetUserUnitLen()), i => !Holder.GetUnitPlayerIsUser(i));
     }
 }
