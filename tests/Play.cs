@@ -61,14 +61,14 @@ public static class Play
     public static string Lang(string key) => Game.UtilLang.Find(key);
 
     /// <summary>A fresh start in English, then the battle of a field, as the story's end would begin it.</summary>
-    public static string StartWar(string fieldId)
+    public static string StartWar(string fieldId, float waitSeconds = 3)
     {
         string dir = Start(SceneTitle.SceneTitle.Path);
         Click("English");
         Game.Holder.UserData.Global.SelFieldId = fieldId;
         Game.Holder.UserData.Global.SceneStateNow = Game.UserDataGlobal.SceneStateWar;
         Engine.LoadSceneNow(SceneWar.SceneWar.Path);
-        Engine.Wait(3);
+        Engine.Wait(waitSeconds);
         return dir;
     }
 

@@ -36,6 +36,39 @@ public class WarTests
     }
 
     [Fact]
+    public void SetupShowsTheMapItsUnitsAndMinimapThenUnitInfoAndDragging()
+    {
+        Play.StartWar("field1", 0.5f);
+        Assert.True(Play.Shows(Play.Lang(AppLangKey.War_ProcUserMapUnit_ToastExecFirst)));
+        Engine.Wait(2);
+        Assert.Equal(Holder.GetUserUnitLen(), Holder.UITilemap.GetComponentsInChildren<UIStageUnit>().Length);
+        Assert.NotNull(GameObject.Find("Canvas/UIStageMiniMap"));
+        Assert.NotNull(GameObject.Find("Canvas/UIImageButtonMenu"));
+
+        // Any unit's info on a click; an empty cell hides it.
+        int enemy = FirstUnit(false);
+        Play.ClickCell(Pos(enemy));
+        Assert.True(Play.Shows(Play.Lang(AppLangKey.War_ProcUserMapUnit_ToastExecFirst)) == false);
+        Assert.Contains(Holder.GetResolveUnitName(enemy), GameObject.Find("Canvas/UIStageUnitInfo/Panel/Text").GetComponent<UnityEngine.UI.Text>().text);
+        Vector2 empty = new Vector2(1400, 800);
+        Engine.Click(empty);
+        Engine.Wait(1);
+        Assert.Null(GameObject.Find("Canvas/UIStageUnitInfo"));
+
+        // A drag moves the map, within its limits, and the minimap frame follows.
+        Vector3 map = Holder.UITilemap.transform.localPosition;
+        Vector3 frame = GameObject.Find("Canvas/UIStageMiniMap").GetComponent<LineRenderer>().GetPosition(0);
+        Engine.Drag(empty, empty + new Vector2(-300, -200));
+        Engine.Step();
+        Assert.Equal(map + new Vector3(-300, -200, 0), Holder.UITilemap.transform.localPosition);
+        Assert.NotEqual(frame, GameObject.Find("Canvas/UIStageMiniMap").GetComponent<LineRenderer>().GetPosition(0));
+        Engine.Drag(empty, empty + new Vector2(-5000, -5000));
+        Vector3 far = Holder.UITilemap.transform.localPosition;
+        Engine.Drag(empty, empty + new Vector2(-500, -500));
+        Assert.Equal(far, Holder.UITilemap.transform.localPosition);
+    }
+
+    [Fact]
     public void UserTurnMovesAndAttacksThenEndTurnHandsOverToTheComputer()
     {
         Play.StartWar("field1");
@@ -112,5 +145,14 @@ public class WarTests
         Assert.True(File.Exists(Path.Combine(dir, "SaveData", "auto_data_map.json")));
         Assert.True(File.Exists(Path.Combine(dir, "SaveData", "auto_data_unit.json")));
         Assert.Contains(Enumerable.Range(0, Holder.GetUserUnitLen()), i => !Holder.GetUnitPlayerIsUser(i));
+
+        // Resumed, the stage is read back from the saved files, not generated anew.
+        int[] lands = Holder.StageLand.Lands.ToArray();
+        string map = File.ReadAllText(Path.Combine(dir, "SaveData", "auto_data_map.json"));
+        Play.Start(SceneTitle.SceneTitle.Path, dir);
+        Play.Click("【 START 】", 3);
+        Assert.Equal(SceneWar.SceneWar.Name, Play.SceneName);
+        Assert.Equal(lands, Holder.StageLand.Lands);
+        Assert.Equal(map, File.ReadAllText(Path.Combine(dir, "SaveData", "auto_data_map.json")));
     }
 }
