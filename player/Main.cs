@@ -114,6 +114,21 @@ namespace Player
         }
 
 
+        /// <summary>The cells whose colour shows (alpha above 0), as a highlight does.</summary>
+        static int Tinted(UnityEngine.Tilemaps.Tilemap map)
+        {
+            BoundsInt b = map.cellBounds;
+            int n = 0;
+            for (int y = b.min.y; y < b.max.y; y++)
+            {
+                for (int x = b.min.x; x < b.max.x; x++)
+                {
+                    if (map.GetTile(new Vector3Int(x, y, 0)) != null && map.GetColor(new Vector3Int(x, y, 0)).a > 0) n++;
+                }
+            }
+            return n;
+        }
+
         static void Walk(Transform t, string path, StringBuilder sb)
         {
             if (!t.gameObject.activeSelf) return;
@@ -133,7 +148,7 @@ namespace Player
                     case SpriteRenderer sr: parts.Append(" sprite=" + (sr.sprite == null ? "-" : sr.sprite.name)); break;
                     case CanvasGroup cg: parts.Append(string.Format(CultureInfo.InvariantCulture, " group-alpha={0:0.##}", cg.alpha)); break;
                     case AudioSource audio: parts.Append(" clip=" + (audio.clip == null ? "-" : audio.clip.name) + (audio.isPlaying ? " playing" : "")); break;
-                    case UnityEngine.Tilemaps.Tilemap map: parts.Append($" cells={map.cellBounds.min}-{map.cellBounds.max}"); break;
+                    case UnityEngine.Tilemaps.Tilemap map: parts.Append($" cells={map.cellBounds.min}-{map.cellBounds.max} tinted={Tinted(map)}"); break;
                 }
                 if (c is Graphic g) parts.Append(string.Format(CultureInfo.InvariantCulture, " rgba=({0:0.##},{1:0.##},{2:0.##},{3:0.##})", g.color.r, g.color.g, g.color.b, g.color.a));
             }

@@ -38,5 +38,12 @@ public class TitleTests
         Assert.Equal(full, Screen.fullScreen);
         string png = Directory.GetFiles(Path.Combine(dir, "Screenshot")).Single();
         Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(png).Take(4));
+
+        // The Debug.Log line of the screenshot reaches the system log (the one file the logger opened at its
+        // start, in the first test's data folder), written off the loop's thread.
+        string log = GameObject.Find("UtilLog").GetComponent<TalroTix.UtilLog>().LogPath;
+        Assert.Contains("/SaveData/system_log_", log);
+        for (int i = 0; i < 50 && !File.ReadAllText(log).Contains("Screenshot: " + Path.GetFileName(png)); i++) System.Threading.Thread.Sleep(100);
+        Assert.Contains("Screenshot: " + Path.GetFileName(png), File.ReadAllText(log));
     }
 }

@@ -106,6 +106,17 @@ public class WarTests
         Assert.Contains("cleric", Holder.UserData.Global.JoinUnit);
         Play.RunUntil(() => Play.SceneName == SceneWorld.SceneWorld.Name);
         Assert.NotNull(GameObject.Find("CanvasFront/Fieldfield2"));
+
+        // The unit that joined stands in the next battle.
+        Holder.UserData.Global.SelFieldId = "field3";
+        Holder.UserData.Global.SceneStateNow = UserDataGlobal.SceneStateWar;
+        Engine.LoadSceneNow(SceneWar.SceneWar.Path);
+        Engine.Wait(3);
+        Assert.Contains(Enumerable.Range(0, Holder.GetUserUnitLen()), i => Holder.GetUnitUnitId(i) == "cleric" && Holder.GetUnitPlayerIsUser(i));
+
+        // The last field's win story leads back to the title.
+        SceneCummon.MenuDialog.ForceWarWin();
+        Play.RunUntil(() => Play.SceneName == SceneTitle.SceneTitle.Name);
     }
 
     [Fact]
