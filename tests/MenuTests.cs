@@ -52,6 +52,16 @@ public class MenuTests
         Assert.Contains("\"Data\"", text);
     }
 
+    /// <summary>Menu > Data > Import, Yes to the warning, and the file picked in the open dialog.</summary>
+    static void Import(string file)
+    {
+        OpenMenu();
+        Play.Click(Play.Lang(AppLangKey.Menu_DialogItemData));
+        Play.Click(Play.Lang(AppLangKey.Menu_DialogItemImportData));
+        AnswerFileDialog(file);
+        Play.Click(Play.Lang(AppLangKey.DialogItemYes));
+    }
+
     [Fact]
     public void ImportReplacesTheSaveDataAndQuitsOrFailsOnAFileThatIsNoBackup()
     {
@@ -64,20 +74,12 @@ public class MenuTests
 
         string bad = Path.Combine(dir, "bad.json");
         File.WriteAllText(bad, "not a backup");
-        OpenMenu();
-        Play.Click(Play.Lang(AppLangKey.Menu_DialogItemData));
-        Play.Click(Play.Lang(AppLangKey.Menu_DialogItemImportData));
-        AnswerFileDialog(bad);
-        Play.Click(Play.Lang(AppLangKey.DialogItemYes));
+        Import(bad);
         Assert.True(Play.Shows(Play.Lang(AppLangKey.ImportDataFail)));
         Play.Click(Play.Lang(AppLangKey.DialogItemClose));
         Assert.Contains("\"Ja\"", File.ReadAllText(Path.Combine(dir, "SaveData", "game_data.dat")));
 
-        OpenMenu();
-        Play.Click(Play.Lang(AppLangKey.Menu_DialogItemData));
-        Play.Click(Play.Lang(AppLangKey.Menu_DialogItemImportData));
-        AnswerFileDialog(backup);
-        Play.Click(Play.Lang(AppLangKey.DialogItemYes));
+        Import(backup);
         Assert.True(Play.Shows(Play.Lang(AppLangKey.ImportDataSuccess)));
         Play.Click(Play.Lang(AppLangKey.DialogItemClose), 2);
         Assert.True(Engine.QuitRequested);

@@ -65,11 +65,17 @@ public static class Play
     {
         string dir = Start(SceneTitle.SceneTitle.Path);
         Click("English");
+        EnterWar(fieldId, waitSeconds);
+        return dir;
+    }
+
+    /// <summary>The battle of a field on the current data.</summary>
+    public static void EnterWar(string fieldId, float waitSeconds = 3)
+    {
         Game.Holder.UserData.Global.SelFieldId = fieldId;
         Game.Holder.UserData.Global.SceneStateNow = Game.UserDataGlobal.SceneStateWar;
         Engine.LoadSceneNow(SceneWar.SceneWar.Path);
         Engine.Wait(waitSeconds);
-        return dir;
     }
 
     /// <summary>The screen point of a map cell.</summary>

@@ -108,10 +108,7 @@ public class WarTests
         Assert.NotNull(GameObject.Find("CanvasFront/Fieldfield2"));
 
         // The unit that joined stands in the next battle.
-        Holder.UserData.Global.SelFieldId = "field3";
-        Holder.UserData.Global.SceneStateNow = UserDataGlobal.SceneStateWar;
-        Engine.LoadSceneNow(SceneWar.SceneWar.Path);
-        Engine.Wait(3);
+        Play.EnterWar("field3");
         Assert.Contains(Enumerable.Range(0, Holder.GetUserUnitLen()), i => Holder.GetUnitUnitId(i) == "cleric" && Holder.GetUnitPlayerIsUser(i));
 
         // The last field's win story leads back to the title.

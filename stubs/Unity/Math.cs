@@ -90,7 +90,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random s_random = new System.Random(0);
-        public static void InitState(int seed) => s_random = new System.Random(seed);
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)s_random.NextDouble() * (maxInclusive - minInclusive);
         public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : s_random.Next(minInclusive, maxExclusive);
     }
@@ -99,8 +98,6 @@ namespace UnityEngine
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public Vector2 size => new Vector2(width, height);
-        public bool Contains(Vector2 p) => p.x >= x && p.x <= x + width && p.y >= y && p.y <= y + height;
     }
 
     /// <summary>Rotation kept as Euler angles in degrees; it does not take part in the geometry.</summary>

@@ -206,7 +206,6 @@ namespace UnityEngine
         {
             if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = color;
         }
-        public Color GetPixel(int x, int y) => _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
         public void SetPixels(Color[] colors) => Array.Copy(colors, _pixels, Math.Min(colors.Length, _pixels.Length));
         public void Apply() { }
     }
@@ -258,20 +257,10 @@ namespace UnityEngine
         }
     }
 
-    public static class Mathf
-    {
-        public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
-    }
-
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
-    /// <summary>One model for all: world (0,0) is the screen centre and one world unit is one pixel.</summary>
-    public class Camera : Behaviour
-    {
-        public static Camera main => Engine.AllRoots().Select(r => r.GetComponentInChildren<Camera>()).FirstOrDefault(c => c != null);
-        public Vector3 WorldToScreenPoint(Vector3 position) => new Vector3(position.x + Screen.width / 2f, position.y + Screen.height / 2f, position.z);
-        public Vector3 ScreenToWorldPoint(Vector3 position) => new Vector3(position.x - Screen.width / 2f, position.y - Screen.height / 2f, position.z);
-    }
+    /// <summary>One model for all: world (0,0) is the screen centre and one world unit is one pixel (RectTransformUtility).</summary>
+    public class Camera : Behaviour { }
 
     public class Shader : Object
     {

@@ -22,7 +22,6 @@ namespace UnityEngine
         internal virtual Vector3 CellSize => Vector3.one;
 
         public Vector3 CellToLocal(Vector3Int cell) => new Vector3(cell.x * CellSize.x, cell.y * CellSize.y, 0);
-        public Vector3 CellToWorld(Vector3Int cell) => transform.TransformPoint(CellToLocal(cell));
         public Vector3 GetCellCenterWorld(Vector3Int cell) => transform.TransformPoint(CellToLocal(cell) + new Vector3(CellSize.x / 2, CellSize.y / 2, 0));
 
         public Vector3Int WorldToCell(Vector3 worldPosition)

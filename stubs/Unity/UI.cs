@@ -37,7 +37,7 @@ namespace UnityEngine
     {
         static GameObject s_press, s_drag;
         static bool s_dragging;
-        static Vector2 s_pressPos, s_lastPos;
+        static Vector2 s_pressPos;
 
         /// <summary>The pointer goes down at a screen point (delivered in the next frame).</summary>
         public static void PointerDown(Vector2 screen) => Input.QueuePointer(() => Down(screen));
@@ -72,17 +72,13 @@ namespace UnityEngine
         static PointerEventData Data(Vector2 screen, GameObject target) => new PointerEventData(null)
         {
             position = screen,
-            pressPosition = s_pressPos,
-            delta = screen - s_lastPos,
             pressEventCamera = target?.GetComponentInParent<Canvas>()?.worldCamera,
-            pointerPress = s_press,
-            pointerDrag = s_drag,
         };
 
         static void Down(Vector2 screen)
         {
             GameObject hit = RaycastTop(screen);
-            s_pressPos = s_lastPos = screen;
+            s_pressPos = screen;
             s_dragging = false;
             s_press = Handler<IPointerDownHandler>(hit) ?? Handler<IPointerClickHandler>(hit);
             s_drag = Handler<IDragHandler>(hit);
@@ -97,7 +93,6 @@ namespace UnityEngine
                 Send<IBeginDragHandler>(s_drag, h => h.OnBeginDrag(Data(s_pressPos, s_drag)));
             }
             if (s_dragging) Send<IDragHandler>(s_drag, h => h.OnDrag(Data(screen, s_drag)));
-            s_lastPos = screen;
         }
 
         static void Up(Vector2 screen)
@@ -202,11 +197,7 @@ namespace UnityEngine.EventSystems
     {
         public PointerEventData(EventSystem eventSystem) { }
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public Vector2 delta { get; set; }
         public Camera pressEventCamera { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
     }
 }
 
@@ -231,8 +222,6 @@ namespace UnityEngine.UI
         public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
         public Type type;
-        public float fillAmount = 1;
-        public bool preserveAspect;
     }
 
     public class Text : MaskableGraphic
@@ -282,7 +271,7 @@ namespace UnityEngine.UI
     public class ContentSizeFitter : Behaviour
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        public FitMode horizontalFit, verticalFit;
+        public FitMode horizontalFit;
     }
 
     public class CanvasScaler : Behaviour
