@@ -161,7 +161,7 @@ namespace UnityEngine
                     foreach (Graphic g in t.gameObject.GetComponents<Graphic>())
                     {
                         if (!g.enabled) continue;
-                        Canvas canvas = g.canvas == null ? null : RootCanvas(g.transform);
+                        Canvas canvas = RootCanvas(g.transform);
                         if (canvas != null) yield return (g, canvas, depth++);
                     }
                 }
