@@ -60,7 +60,15 @@ namespace Player
                 Engine.RegisterPrefab("Prefab/UnitMap/" + id, () => SpriteObject(id, "Image/UnitBattle/" + id));
             }
             Engine.RegisterPrefab("Test/Prefab/unit", () => SpriteObject("unit", "Test/Image/TilePalette/Map/map_1"));
-            Engine.RegisterPrefab(EllaVik.UIScrollView.PathPrefavs, () => ScrollView("Scroll View", null));
+            Engine.RegisterPrefab(EllaVik.UIScrollView.PathPrefavs, () =>
+            {
+                // Its content stacks the rows from the top of the viewport down.
+                GameObject view = ScrollView("Scroll View", null);
+                var content = (RectTransform)view.transform.Find("Viewport/Content");
+                content.localPosition = new Vector3(0, (((RectTransform)content.parent).sizeDelta.y - content.sizeDelta.y) / 2, 0);
+                content.gameObject.AddComponent<VerticalLayoutGroup>();
+                return view;
+            });
         }
 
         static void Scene(string path, System.Action build)

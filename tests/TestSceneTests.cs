@@ -55,6 +55,11 @@ public class TestSceneTests
         Engine.Step();
         Assert.Equal(Color.white, figure.color);
 
+        // The generated scroll view's rows lie one under another: a click on a row logs that row, twice, and the
+        // view goes (its lower rows lie over the scene's own view).
+        Play.Click("Text 3", 1.5f);
+        Assert.Equal(2, logs.Count(l => l == "選択 3 です"));
+
         // A row of the scene's scroll view logs twice, a second apart, then the view is gone.
         Play.Click("Row 2", 0.5f);
         Assert.Single(logs, "選択 2 です");

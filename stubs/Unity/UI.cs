@@ -274,6 +274,26 @@ namespace UnityEngine.UI
         public FitMode horizontalFit;
     }
 
+    /// <summary>Once a frame, places the active children one under the other from the top of this rect, each by
+    /// its own height; this rect's height follows them and its top stays where it is.</summary>
+    [RequireComponent(typeof(RectTransform))]
+    public class VerticalLayoutGroup : MonoBehaviour
+    {
+        void Update()
+        {
+            var rt = (RectTransform)transform;
+            RectTransform[] rows = rt.OfType<RectTransform>().Where(c => c.gameObject.activeSelf).ToArray();
+            float top = rt.localPosition.y + rt.sizeDelta.y / 2, y = rows.Sum(c => c.sizeDelta.y) / 2;
+            rt.sizeDelta = new Vector2(rt.sizeDelta.x, 2 * y);
+            rt.localPosition = new Vector3(rt.localPosition.x, top - y, rt.localPosition.z);
+            foreach (RectTransform row in rows)
+            {
+                row.localPosition = new Vector3(row.localPosition.x, y - row.sizeDelta.y / 2, row.localPosition.z);
+                y -= row.sizeDelta.y;
+            }
+        }
+    }
+
     public class CanvasScaler : Behaviour
     {
         public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
