@@ -156,6 +156,9 @@ public class BattleRuleTests
         Assert.Equal(V(5, 7), AlgoCom.SelMapAction());
         harpy.Target = AppDataStageUnitItem.TargetNear;
         Assert.Equal(V(6, 5), AlgoCom.SelMapAction());
+        Put("knight", 5, 3);                          // weaker but farther, and listed first
+        Assert.Equal(V(6, 5), AlgoCom.SelMapAction());
+        Put("knight", 5, 7);
         knight.AppDataStageUnitItem.IsLeader = false; // no leader in range: leader falls back to min HP
         harpy.Target = AppDataStageUnitItem.TargetLeader;
         Assert.Equal(V(5, 7), AlgoCom.SelMapAction());
@@ -167,6 +170,12 @@ public class BattleRuleTests
         Assert.Equal(U("archer"), UtilCom.SearchTarget_MinHp(seen, now, UtilCom.GenMapCanMoveMaxPos()));
         Put("knight", 5, 10);
         Assert.Equal(U("knight"), UtilCom.SearchTarget_MinHp(seen, now, UtilCom.GenMapCanMoveMaxPos()));
+
+        // Where to stand: a cell at the edge of the action range, even when a nearer inner cell is listed first.
+        Put("harpy", 5, 3); Put("archer", 5, 5); Put("bandit", 4, 6); Put("bandit_boss", 6, 6); Put("knight", 5, 7);
+        int[] toward = UtilCom.GetTargetMap(U("knight"), UtilCom.GenMapCanMoveMaxPos());
+        int best = System.Array.IndexOf(toward, toward.Max()), w = Holder.StageLand.MapW;
+        Assert.Equal(2, UtilCom.GetDistance(best % w, best / w, 5, 7));
     }
 
     [Fact]

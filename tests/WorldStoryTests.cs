@@ -71,8 +71,10 @@ public class WorldStoryTests
     public void SwitchingTheLanguageRelabelsTheTitleBar()
     {
         ToWorld();
+        Screen.SetResolution(2560, 1080, true);       // ultrawide: the dialog's blocker still covers the edges
         Engine.Click(Player.Program.Centre("CanvasFront/UIImageButtonMenu"));
         Engine.Wait(1);
+        Assert.Equal("Blocker", Engine.RaycastTop(new Vector2(100, 540))?.name);
         Play.Click(Play.Lang(AppLangKey.Menu_DialogItemChangeLang));
         Play.Click("日本語");
         Assert.True(Play.Shows("ワールドマップ"));

@@ -220,10 +220,12 @@ namespace EllaVik
 			blocker.color = color;
 			RectTransform rectTransform = blocker.GetComponent<RectTransform>();
 			rectTransform.localPosition = new Vector3(0, 0, 0);
-			// The blocker is sized to the reference resolution, so it covers the canvas as scaled
-			// by InitCanvas and catches clicks behind a dialog.
-			rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, UtilUI.ScreenW);
-			rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, UtilUI.ScreenH);
+			// The blocker covers the canvas as InitCanvas scales it (Expand): the reference size
+			// widened or heightened to the screen's aspect, so it catches clicks behind a dialog on
+			// any screen.
+			float scale = System.Math.Min(1f * Screen.width / UtilUI.ScreenW, 1f * Screen.height / UtilUI.ScreenH);
+			rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Screen.width / scale);
+			rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Screen.height / scale);
 			
 			return blocker;
 		}

@@ -117,12 +117,13 @@ public class AppDataBackup
 	}
 
 //========
-	public static void ApplyExtract()
+	public static bool ApplyExtract()
 	{
 		string dirSrc = InitPathExtract();
 		string dirDst = UtilGameData.GetDir();
-		// Files are moved, not copied, so the extract folder is left empty after this.
-		MoveDirFiles(dirSrc, dirDst);
+		// Files are moved, not copied, so the extract folder is left empty after this; false when
+		// a move fails.
+		return MoveDirFiles(dirSrc, dirDst);
 	}
 	public static void StoreNowData()
 	{

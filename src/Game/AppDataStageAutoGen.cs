@@ -588,17 +588,17 @@ public class AppDataStageAutoGen
 					stageUnitItem.MapId = GetUnitMapId(unitId, ref countM, ref countE);
 					stageUnitItem.UnitId = unitId;
 
-					// listに追加
-					appDataStageUnit.Data.Add(stageUnitItem);
-
 					// mapに置き換える
 					AppDataStageMapLayer mapUnitNum = appDataStageMap.GetUnitNumLayer();
 					Vector2Int posBlank = GetNearBlankPos(blockX, blockY, mapW, mapUnitNum.data);
 					if(posBlank.x == -1)
 					{
-						// A full map gives -1, and the unit is not placed.
+						// A full map gives -1, and the unit is neither placed nor listed.
 						continue;
 					}
+
+					// listに追加
+					appDataStageUnit.Data.Add(stageUnitItem);
 
 					// mapの改変(UnitMapId)
 					SetUnitPos(posBlank.x, posBlank.y, mapW, stageUnitItem.MapId, ref appDataStageMap);

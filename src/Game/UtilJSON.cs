@@ -507,8 +507,7 @@ namespace Game
             AppLangSet lang = UtilJSON.LoadResource<AppLangSet>(s_pathLang);
 
             // Every field needs both "<Id>__Name" and "<Id>__Explain" entries in the world
-            // language file. If either is missing, the error is logged, but the two assignments
-            // below still dereference the null item and throw.
+            // language file. If either is missing, the error is logged and that text stays null.
             for (int i = 0; i < result.Field.Length; ++i)
             {
                 AppDataWorldField f = result.Field[i];
@@ -520,8 +519,8 @@ namespace Game
                     Debug.LogError("AppDataStageAutoGen.Unit" + "~" + "UnitId: " + f.Id + " の言語データがありません");
                 }
 
-                f.Name = name.Text;
-                f.Explain = explain.Text;
+                f.Name = name?.Text;
+                f.Explain = explain?.Text;
             }
 
             return result;

@@ -72,7 +72,7 @@ public class SampleScrollView
 
 				// Destroying the whole scroll view after a one second delay; real time is used so
 				// a paused time scale does not stall it.
-				Object.Destroy(uiScrollView.gameObject);
+				if (uiScrollView != null) Object.Destroy(uiScrollView.gameObject);
 				uiScrollView = null;
 			};
 			uiClickable.OnDownCallback = (eventData, gameObject, index) =>

@@ -379,7 +379,10 @@ namespace SceneCummon {
       // 念の為の退避
       AppDataBackup.StoreNowData();
       // プレイヤーデータ切替
-      Game.AppDataBackup.ApplyExtract();
+      if(!Game.AppDataBackup.ApplyExtract()) {
+        await uiDialog.Show(Game.UtilLang.Find(Game.AppLangKey.ImportDataFail), itemList);
+        return;
+      }
       
   
       string success = Game.UtilLang.Find(Game.AppLangKey.ImportDataSuccess);

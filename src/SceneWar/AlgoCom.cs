@@ -142,17 +142,19 @@ namespace SceneWar
                 {
                     continue;
                 }
-                // Distance and HP may tie with the best so far; the non-target count then decides.
+                // A strictly closer area always wins; at an equal distance a lower or equal HP is
+                // needed, and the non-target count then decides.
                 if (areaInfo.TargetDistance > minTargetDistance)
                 {
                     continue;
                 }
-                if (areaInfo.TargetHpMin > minTargetHpMin)
+                if (areaInfo.TargetDistance == minTargetDistance && areaInfo.TargetHpMin > minTargetHpMin)
                 {
                     continue;
                 }
 
-                if (areaInfo.RevUnitCount == 0 ||
+                if (areaInfo.TargetDistance < minTargetDistance ||
+                    areaInfo.RevUnitCount == 0 ||
                     areaInfo.RevUnitCount < minRevUnitCount)
                 {
                     result = areaInfo.Pos;

@@ -66,7 +66,7 @@ namespace SceneWar
    int adj = -1;
    int tilePos = SquareConnect.GetTilePos(squareParam+adj, x, y, Per, mapTilesetW);
    // Only ids in the first tileset row get corner matching; other ids use their block as it is.
-   if (squareParam < mapTilesetW) {
+   if (squareParam+adj < mapTilesetW) {
     int direction = SquareConnect.GetDirection(x, y);
     tilePos += SquareConnect.GetSlidePos(direction, same, Per, mapTilesetW);
    }

@@ -240,8 +240,8 @@ namespace SceneWar {
 					_landImageList.Add(image);
 
 					// pos
-					int x = (n%2*2 - 1) * h/2;
-					int y = (n/2*2 - 1) * w/2;
+					int x = (n%2*2 - 1) * w/2;
+					int y = (n/2*2 - 1) * h/2;
 					image.rectTransform.localPosition = new Vector3(x, y, 0);
 
 					// sprite

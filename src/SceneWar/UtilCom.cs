@@ -447,11 +447,11 @@ namespace SceneWar
    int resY = -1;
    foreach(var v in ovler) {
     int power = mapCanActionCurPos[v.x+v.y*mapW];
-    // Both comparisons allow equality, so among equal cells the last one in the overlap wins. If
-    // the overlap is empty, resX and resY stay -1.
+    // A higher value always wins; at an equal value the distance decides, and among equal cells
+    // the last one in the overlap wins. If the overlap is empty, resX and resY stay -1.
     if (minPower <= power) {
      int dis = GetDistance(unitX, unitY, v.x, v.y);
-     if (dis <= minDis) {
+     if (minPower < power || dis <= minDis) {
       minPower = power;
       minDis = dis;
       resX = v.x;

@@ -64,14 +64,11 @@ namespace SceneWorld
         public static List<AppDataWorldConnection> GetEnableField(List<AppDataWorldField> enableField)
         {
             List<AppDataWorldConnection> enableConnection = new List<AppDataWorldConnection>();
-            // A connection is kept only when both ends are held or unlocked, judged again from the
-            // ids rather than from the list passed in.
+            // A connection is kept only when both ends are in the list of enabled fields passed in.
             foreach (var connection in Holder.AppDataWorld.Connection)
             {
-                bool connection1 = CheckMyField(connection.Pos[0]) ||
-                    CheckNeedField(connection.Pos[0]);
-                bool connection2 = CheckMyField(connection.Pos[1]) ||
-                    CheckNeedField(connection.Pos[1]);
+                bool connection1 = enableField.Exists(field => field.Id == connection.Pos[0]);
+                bool connection2 = enableField.Exists(field => field.Id == connection.Pos[1]);
 
                 if (connection1 && connection2)
                 {// 双方ともが遊べるエリアの場合のみ.
