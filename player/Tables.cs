@@ -60,7 +60,7 @@ namespace Player
                 Engine.RegisterPrefab("Prefab/UnitMap/" + id, () => SpriteObject(id, "Image/UnitBattle/" + id));
             }
             Engine.RegisterPrefab("Test/Prefab/unit", () => SpriteObject("unit", "Test/Image/TilePalette/Map/map_1"));
-            Engine.RegisterPrefab(EllaVik.UIScrollView.PathPrefavs, () =>
+            Engine.RegisterPrefab(EllaVik.UIScrollView.PathPrefabs, () =>
             {
                 // Its content stacks the rows from the top of the viewport down.
                 GameObject view = ScrollView("Scroll View", null);

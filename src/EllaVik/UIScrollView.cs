@@ -11,7 +11,7 @@ namespace EllaVik
         /// <summary>
         /// Resources path of the scroll view prefab; Init instantiates it as a child.
         /// </summary>
-        public static string PathPrefavs = "Test/Prefab/Scroll View";
+        public static string PathPrefabs = "Test/Prefab/Scroll View";
 
         /// <summary>
         /// Child paths searched under the ScrollRect; they must match the prefab's object names or
@@ -31,7 +31,7 @@ namespace EllaVik
             var canvas = UtilUI.InitCanvas(canvasName);
             transform.SetParent(canvas.transform, false);
             
-            var res = Resources.Load<GameObject>(PathPrefavs);
+            var res = Resources.Load<GameObject>(PathPrefabs);
             var go = Instantiate(res);
             go.transform.SetParent(transform, false);
         }
