@@ -362,7 +362,7 @@ namespace EllaVik
 		/////////////////////////
 		// uGUI
 		/////////////////////////
-		public static Vector3[] GetScreenCourners(Graphic graphic)
+		public static Vector3[] GetScreenCorners(Graphic graphic)
 		{
 			Vector3[] corners = new Vector3[4];
 			graphic.rectTransform.GetWorldCorners(corners);
@@ -387,7 +387,7 @@ namespace EllaVik
 		}
 		public static UnityEngine.Vector2 GetScreenPos(Graphic graphic)
 		{
-			Vector3[] corners = GetScreenCourners(graphic);
+			Vector3[] corners = GetScreenCorners(graphic);
 			// The centre is the average of the four corners.
 			return new Vector2((corners[0].x + corners[1].x + corners[2].x + corners[3].x) / 4, (corners[0].y + corners[1].y + corners[2].y + corners[3].y) / 4);
 		}
