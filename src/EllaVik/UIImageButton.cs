@@ -28,9 +28,9 @@ namespace EllaVik
 
 		public void InitBG ()
 		{
-			Sprite spiteImageButton = (Sprite)Resources.Load (PathImageBG, typeof(Sprite));
+			Sprite spriteImageButton = (Sprite)Resources.Load (PathImageBG, typeof(Sprite));
 			UIImage uiImage = GetComponent<UIImage> ();
-			uiImage.Init (spiteImageButton);
+			uiImage.Init (spriteImageButton);
 			// Sliced so the button background stretches without distorting its borders.
 			uiImage.GetComponent<Image> ().type = Image.Type.Sliced;
 		}
@@ -39,10 +39,10 @@ namespace EllaVik
 
 		public void InitIcon (string pathImage)
 		{
-			Sprite spiteIcon = (Sprite)Resources.Load (pathImage, typeof(Sprite));
+			Sprite spriteIcon = (Sprite)Resources.Load (pathImage, typeof(Sprite));
 			UIImageIcon = new GameObject ("UIImageIcon").AddComponent<UIImage> ();
 			UIImageIcon.transform.SetParent (transform, false);
-			UIImageIcon.Init (spiteIcon);
+			UIImageIcon.Init (spriteIcon);
 			// Applies the current size again so the icon gets sized with padding.
 			var s = GetScale ();
 			SetScale (s.x, s.y);
