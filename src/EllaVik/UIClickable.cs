@@ -23,8 +23,8 @@ namespace EllaVik
             // A click that ends a drag on the same object is dropped, so dragging never also fires
             // the click callback. This relies on IsDragging still being true when the click
             // arrives.
-            UIDraggable dragable = GetComponent<UIDraggable>();
-            if (dragable != null && dragable.IsDragging) {return;}
+            UIDraggable draggable = GetComponent<UIDraggable>();
+            if (draggable != null && draggable.IsDragging) {return;}
 
             OnClickCallback?.Invoke(eventData);
         }
