@@ -130,9 +130,9 @@ namespace EllaVik
             return this.gameObject.GetComponent<RectTransform>().localPosition;
         }
 
-        public void SetPos(Vector2 size)
+        public void SetPos(Vector2 pos)
         {
-            this.gameObject.GetComponent<RectTransform>().localPosition = size;
+            this.gameObject.GetComponent<RectTransform>().localPosition = pos;
         }
     }
 }
