@@ -125,7 +125,7 @@ namespace EllaVik
             text.rectTransform.localPosition = new Vector3(0, sizeText.y * fontOpt.OffsetYRate, 0);
 
             //ボタン背景
-            var spriteBtn = Resources.Load<Sprite>(PathImageButton) as Sprite;
+            var spriteBtn = Resources.Load<Sprite>(PathImageButton);
             var panelBtn = new GameObject("Panel").AddComponent<Image>();
             panelBtn.transform.SetParent(transform, false);
             text.transform.SetParent(panelBtn.transform, false);
