@@ -37,17 +37,16 @@ namespace EllaVik
         
         public void SetText(string label, string fontName, int fontSize, Color col)
         {
-            Text text = _text;
-            text.font = FontManagement.GetFont(fontName); // Resources/Fontフォルダ読み込み
-            text.text = label;
-            text.fontSize = fontSize;
-            text.alignment = TextAnchor.MiddleCenter;
-            text.color = col;
+            _text.font = FontManagement.GetFont(fontName); // Resources/Fontフォルダ読み込み
+            _text.text = label;
+            _text.fontSize = fontSize;
+            _text.alignment = TextAnchor.MiddleCenter;
+            _text.color = col;
             // Without this the text blocks clicks from reaching the buttons behind it.
-            text.raycastTarget = false; // 設定しないと背面のUIボタンをクリックしても反応しない
-            Vector2 size = UtilUI.GetTextSize (text); // 生成したテキストのサイズを調べる
+            _text.raycastTarget = false; // 設定しないと背面のUIボタンをクリックしても反応しない
+            Vector2 size = UtilUI.GetTextSize (_text); // 生成したテキストのサイズを調べる
             // The rect is made twice the measured text size so nothing gets clipped.
-            text.rectTransform.sizeDelta = new Vector2(size.x * 2, size.y * 2); // サイズに応じて大きさを変更する
+            _text.rectTransform.sizeDelta = new Vector2(size.x * 2, size.y * 2); // サイズに応じて大きさを変更する
         }
 
 
