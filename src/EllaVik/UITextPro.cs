@@ -23,16 +23,15 @@ namespace EllaVik
 
         public void SetText(string label, string fontName, int fontSize, Color col)
         {
-            TextMeshProUGUI text = _text;
-            text.font = Resources.Load<TMP_FontAsset>(fontName); // Resources/Fontフォルダ読み込み
-            text.text = label;
-            text.fontSize = fontSize;
-            text.alignment = TextAlignmentOptions.Center;
-            text.color = col;
+            _text.font = Resources.Load<TMP_FontAsset>(fontName); // Resources/Fontフォルダ読み込み
+            _text.text = label;
+            _text.fontSize = fontSize;
+            _text.alignment = TextAlignmentOptions.Center;
+            _text.color = col;
             // Without this the text blocks clicks from reaching what is behind it.
-            text.raycastTarget = false;
-            _size = UtilUI.GetTextSize(text);
-            text.rectTransform.sizeDelta = new Vector2(_size.x * 2, _size.y * 2);
+            _text.raycastTarget = false;
+            _size = UtilUI.GetTextSize(_text);
+            _text.rectTransform.sizeDelta = new Vector2(_size.x * 2, _size.y * 2);
         }
 
         /// <summary>
