@@ -15,9 +15,8 @@ namespace TalroTix
 				data = JsonUtility.FromJson<Type>(Resources.Load<TextAsset>(pathResource).ToString());
 			}
 			// https://stackoverflow.com/questions/15572270/how-to-catch-this-exception-when-deserializing-json-text-into-c-sharp-object
-			catch (System.Exception e)
+			catch (System.Exception)
 			{
-				string err = e.Message; 
 			}
 
 			return data;
