@@ -39,7 +39,6 @@ namespace EllaVik
 		{
 			Canvas cnv = UtilUI.InitCanvas (canvasName);
 			cnv.sortingOrder = SortingOrder;
-			RectTransform rt = cnv.gameObject.GetComponent<RectTransform> ();
 			Image panel = new GameObject ("ImageFade").AddComponent<Image> ();
 			panel.transform.SetParent (cnv.transform, false);
 			// Starts fully transparent; FadeOut raises the alpha afterwards.
