@@ -48,15 +48,15 @@ namespace Game {
 			return growthUnit;
 		}
 		public void CreateGrowthUnit (string unitId) {
-			UserDataGrowthUnit growlUnit = new UserDataGrowthUnit();
-			growlUnit.UnitId = unitId;
+			UserDataGrowthUnit growthUnit = new UserDataGrowthUnit();
+			growthUnit.UnitId = unitId;
 			// A new unit starts at level 1, with 0 exp and the base HP and defense.
-			growlUnit.Exp = 0;
-			growlUnit.Level = 1;
-			AppDataUnitItem appUnit = Holder.AppDataUnit.GetItem(growlUnit.UnitId);
-			growlUnit.Hp = appUnit.Hp;
-			growlUnit.Defense = appUnit.Defense;
-			GrowthUnit.Add(growlUnit);
+			growthUnit.Exp = 0;
+			growthUnit.Level = 1;
+			AppDataUnitItem appUnit = Holder.AppDataUnit.GetItem(growthUnit.UnitId);
+			growthUnit.Hp = appUnit.Hp;
+			growthUnit.Defense = appUnit.Defense;
+			GrowthUnit.Add(growthUnit);
 		}
 		// only 初期化時
 		public void InitGrowthUnit () {
@@ -136,11 +136,11 @@ namespace Game {
 					if (movemap[cou2] != SceneWar.UtilMap.Block && movemap[cou2] >= 0) {
 						int x = cou2 % mapW - baseX;
 						int y = cou2 / mapW - baseY;
-						float sitei = (float)Math.Sqrt(x * x + y * y);
+						float distance = (float)Math.Sqrt(x * x + y * y);
 
 						// The tile nearest the anchor wins; with <=, a later tile wins a tie.
-						if (sitei <= putDif) {
-							putDif = sitei;
+						if (distance <= putDif) {
+							putDif = distance;
 							putX = cou2 % mapW;
 							putY = cou2 / mapW;
 						}
