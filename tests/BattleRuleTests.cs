@@ -74,7 +74,7 @@ public class BattleRuleTests
         Assert.Equal(4, growth.Exp);
         Assert.True(Holder.AddExp(a, 4));             // one gain passes two thresholds
         Assert.Equal(3, Holder.UserData.Global.GetGrowthUnit("archer").Level);
-        var beyond = Holder.GetGlowthUnitFromLevel("archer", 9);
+        var beyond = Holder.GetGrowthUnitFromLevel("archer", 9);
         Assert.Equal((28, 5), (beyond.Hp, beyond.Defense));
         growth.Level = 2; growth.Hp = 1; growth.Defense = 1;
         Holder.ReCalcGrowth("knight");

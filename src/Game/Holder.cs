@@ -399,8 +399,8 @@ namespace Game {
 			if (growthUnit.Level < level) {
 				upLevel = true;
 				growthUnit.Level = level;
-				UserDataGrowthUnit growthUnitNew = GetGlowthUnitFromLevel(unitId, level);
-				ApplyGlowthUnit(growthUnit, growthUnitNew);
+				UserDataGrowthUnit growthUnitNew = GetGrowthUnitFromLevel(unitId, level);
+				ApplyGrowthUnit(growthUnit, growthUnitNew);
 			}
 			return upLevel;
 		}
@@ -410,12 +410,12 @@ namespace Game {
 			UserDataGrowthUnit growthUnit = UserData.Global.GetGrowthUnit(unitId);
 			int level = growthUnit.Level;
 			// ロードした時、成長状態も projデータといくらか異なる場合があるので、再度計算
-			UserDataGrowthUnit growthUnitNew = GetGlowthUnitFromLevel(unitId, level);
-			ApplyGlowthUnit(growthUnit, growthUnitNew);
+			UserDataGrowthUnit growthUnitNew = GetGrowthUnitFromLevel(unitId, level);
+			ApplyGrowthUnit(growthUnit, growthUnitNew);
 			return growthUnitNew;
 		}
 		// ReCalcGrowth の下位
-		public static UserDataGrowthUnit GetGlowthUnitFromLevel (string unitId, int level) {
+		public static UserDataGrowthUnit GetGrowthUnitFromLevel (string unitId, int level) {
 			UserDataGrowthUnit growthUnit = new UserDataGrowthUnit();
 			growthUnit.UnitId = unitId;
 			growthUnit.Level = level;
@@ -435,9 +435,9 @@ namespace Game {
 		/// <summary>
 		/// Copies only HP and defense; level and exp stay as they are.
 		/// </summary>
-		public static void ApplyGlowthUnit (UserDataGrowthUnit glowthUnit, UserDataGrowthUnit glowthUnitNew) {
-			glowthUnit.Hp = glowthUnitNew.Hp;
-			glowthUnit.Defense = glowthUnitNew.Defense;
+		public static void ApplyGrowthUnit (UserDataGrowthUnit growthUnit, UserDataGrowthUnit growthUnitNew) {
+			growthUnit.Hp = growthUnitNew.Hp;
+			growthUnit.Defense = growthUnitNew.Defense;
 		}
 
 		// 一つ前のグロースと比較し、lv up 時に上昇したリストを、今のユニットのものと比較し、作成
@@ -451,7 +451,7 @@ namespace Game {
 			UserDataGrowthUnit growthUnit = UserData.Global.GetGrowthUnit(unitId);
 			int level = growthUnit.Level;
 
-			UserDataGrowthUnit prevGrowthUnit = GetGlowthUnitFromLevel(unitId, level - 1);
+			UserDataGrowthUnit prevGrowthUnit = GetGrowthUnitFromLevel(unitId, level - 1);
 
 			int hpAdd = growthUnit.Hp - prevGrowthUnit.Hp;
 			int defenseAdd = growthUnit.Defense - prevGrowthUnit.Defense;
