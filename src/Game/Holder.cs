@@ -383,13 +383,13 @@ namespace Game {
 			}
 
 			growthUnit.Exp += exp;
-			int exr = growthUnit.Exp;
+			int expNow = growthUnit.Exp;
 			// Level n needs ExpBase plus Step × (1 + … + (n−2)); with base 10 and step 5: level 2
 			// at 10, level 3 at 15, level 4 at 25.
 			int level = 1;
 			int total = appUnit.ExpBase;
 			for (int cou = 1; cou < appUnit.LevelMax; cou++) {
-				if (exr >= total) {
+				if (expNow >= total) {
 					level = cou + 1;
 				}
 				total += cou * appUnit.ExpStep;
