@@ -52,16 +52,16 @@ public class AppDataStageMap
 
 		// An id is "m" or "e" followed by a row number, and any other first letter gives -1.
 		string unitMapIdHead = unitMapId.Substring(0, 1);
-		int isMH1 = -1;
+		int headColumn = -1;
 		if(unitMapIdHead == "m")
 		{
-			isMH1 = 0;
+			headColumn = 0;
 		}
 		if(unitMapIdHead == "e")
 		{
-			isMH1 = 1;
+			headColumn = 1;
 		}
-		if(isMH1 == -1)
+		if(headColumn == -1)
 		{
 			return -1;
 		}
@@ -75,7 +75,7 @@ public class AppDataStageMap
 
 		// For example, with firstgid 100, 2 columns and id "e3", the result is 1 + 3*2 + 100 =
 		// 107.
-		int mapN = isMH1 + (unitMapIdTail * unitColumns) + firstgid;
+		int mapN = headColumn + (unitMapIdTail * unitColumns) + firstgid;
 
 		return mapN;
 	}
@@ -201,10 +201,10 @@ public class AppDataStageMap
 					int ni = (nx) + (ny * this.width);
 
 					// 変換後の座標
-					int nyx = (nx) + ((this.height - ny - 1) * this.width);
+					int niAfter = (nx) + ((this.height - ny - 1) * this.width);
 
 					// 変換後のデータを作る
-					dataAfter[nyx] = data[ni];
+					dataAfter[niAfter] = data[ni];
 				}
 			}
 
