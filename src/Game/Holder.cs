@@ -365,7 +365,6 @@ namespace Game {
 		public static bool AddExp (int unitIndex, int exp) {
 			bool upLevel = false;
 
-			UserDataStageUnitItem userUnit = GetUserUnit(unitIndex);
 			string unitId = GetUnitUnitId(unitIndex);
 			AppDataUnitItem appUnit = GetAppUnit(unitIndex);
 
@@ -444,7 +443,6 @@ namespace Game {
 		public static List<string> GetGrowthList (int unitIndex) {
 			List<string> list = new List<string>();
 
-			UserDataStageUnitItem userUnit = GetUserUnit(unitIndex);
 			AppDataUnitItem appUnit = GetAppUnit(unitIndex);
 			string unitId = GetUnitUnitId(unitIndex);
 

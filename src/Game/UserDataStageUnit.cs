@@ -108,9 +108,6 @@ namespace Game
 				return;
 			}
 
-			var anchorNumLayer = appDataStageMap.GetAnchorNumLayer ();
-			var anchorNumTileset = appDataStageMap.GetAnchorNumTileset ();
-
 			int lenPath = pa.Path.Length;
 			// PathPos is rebuilt with the same length as Path, so PathPos[i] always matches
 			// Path[i].

@@ -316,7 +316,6 @@ namespace Game
             Dictionary<int, float> result = new Dictionary<int, float>();
             foreach (AppDataMapLand l in Land)
             {
-                Type t = l.GetType();
                 float v = (float)l.GetType().GetField(key).GetValue(l);
                 result.Add(l.N, v);
             }
