@@ -139,7 +139,7 @@ namespace SceneWar
    return res;
   }
 
-  static public Vector2Int CloenVector2Int(Vector2Int vec) {
+  static public Vector2Int CloneVector2Int(Vector2Int vec) {
    var res = new Vector2Int(vec.x, vec.y);
    return res;
   }
@@ -212,10 +212,10 @@ namespace SceneWar
    // The match always falls in the first eight entries, and the break keeps i+6 inside the array.
    for(int i=0; i<s_formationLayout.Length; i++) {
     if (action == s_formationLayout[i]) {
-     formation.Front = CloenVector2Int(s_formationLayout[i]);
-     formation.Left  = CloenVector2Int(s_formationLayout[i+2]);
-     formation.Back  = CloenVector2Int(s_formationLayout[i+4]);
-     formation.Right = CloenVector2Int(s_formationLayout[i+6]);
+     formation.Front = CloneVector2Int(s_formationLayout[i]);
+     formation.Left  = CloneVector2Int(s_formationLayout[i+2]);
+     formation.Back  = CloneVector2Int(s_formationLayout[i+4]);
+     formation.Right = CloneVector2Int(s_formationLayout[i+6]);
      break;
     }
    }
@@ -315,11 +315,11 @@ namespace SceneWar
   /// </summary>
   static public int[] GenMapCanMoveMaxPos() {
    int unitIndex = Holder.GetSelUnitIndex();
-   int untX = Holder.GetUnitMapX(unitIndex);
-   int untY = Holder.GetUnitMapY(unitIndex);
+   int unitX = Holder.GetUnitMapX(unitIndex);
+   int unitY = Holder.GetUnitMapY(unitIndex);
    string moveType = Holder.GetResolveUnitMoveType(unitIndex);
    int player = Holder.GetUnitPlayer(unitIndex);
-   var mapCanMoveMaxPos = UtilMap.GenCanMoveMap(untX, untY, moveType, PowerMax, player);
+   var mapCanMoveMaxPos = UtilMap.GenCanMoveMap(unitX, unitY, moveType, PowerMax, player);
    mapCanMoveMaxPos = UtilMap.DeselectOtherUnit(mapCanMoveMaxPos);
    return mapCanMoveMaxPos;
   }
@@ -333,7 +333,7 @@ namespace SceneWar
    int unitIndex = Holder.GetSelUnitIndex();
    int unitX = Holder.GetUnitMapX(unitIndex);
    int unitY = Holder.GetUnitMapY(unitIndex);
-   int minDistace = 999999;
+   int minDistance = 999999;
    string selActionId = Holder.GetSelActionId();
    var action = Holder.GetNonResolveUnitAction(unitIndex, selActionId);
    int range = action.Range;
@@ -342,11 +342,11 @@ namespace SceneWar
      int eneX = Holder.GetUnitMapX(enemyUnitIndex);
      int eneY = Holder.GetUnitMapY(enemyUnitIndex);
      int[] mapCanActionCurPos = UtilMap.GenCanActionMap(eneX, eneY, range);
-     var ovler = GetOverlapValidPos(mapCanMoveMaxPos, mapCanActionCurPos);
-     if (0 < ovler.Count) {
+     var overlap = GetOverlapValidPos(mapCanMoveMaxPos, mapCanActionCurPos);
+     if (0 < overlap.Count) {
       int dis = GetDistance(unitX, unitY, eneX, eneY);
-      if (dis < minDistace) {
-       minDistace = dis;
+      if (dis < minDistance) {
+       minDistance = dis;
        targetUnitIndex = enemyUnitIndex;
       }
      }
@@ -369,8 +369,8 @@ namespace SceneWar
     int eneX = Holder.GetUnitMapX(enemyUnitIndex);
     int eneY = Holder.GetUnitMapY(enemyUnitIndex);
     int[] mapCanActionCurPos = UtilMap.GenCanActionMap(eneX, eneY, range);
-    var ovler = GetOverlapValidPos(mapCanMove, mapCanActionCurPos);
-    if (0 < ovler.Count) {
+    var overlap = GetOverlapValidPos(mapCanMove, mapCanActionCurPos);
+    if (0 < overlap.Count) {
      int hp = Holder.GetUnitHp(enemyUnitIndex);
      if (hp < minHp) {
       minHp = hp;
@@ -384,8 +384,8 @@ namespace SceneWar
      int eneX = Holder.GetUnitMapX(enemyUnitIndex);
      int eneY = Holder.GetUnitMapY(enemyUnitIndex);
      int[] mapCanActionCurPos = UtilMap.GenCanActionMap(eneX, eneY, range);
-     var ovler = GetOverlapValidPos(mapCanMoveMaxPos, mapCanActionCurPos);
-     if (0 < ovler.Count) {
+     var overlap = GetOverlapValidPos(mapCanMoveMaxPos, mapCanActionCurPos);
+     if (0 < overlap.Count) {
       int hp = Holder.GetUnitHp(enemyUnitIndex);
       if (hp < minHp) {
        minHp = hp;
@@ -401,7 +401,7 @@ namespace SceneWar
    int unitIndex = Holder.GetSelUnitIndex();
    int unitX = Holder.GetUnitMapX(unitIndex);
    int unitY = Holder.GetUnitMapY(unitIndex);
-   int minDistace = 999999;
+   int minDistance = 999999;
    string selActionId = Holder.GetSelActionId();
    var action = Holder.GetNonResolveUnitAction(unitIndex, selActionId);
    int range = action.Range;
@@ -409,11 +409,11 @@ namespace SceneWar
     int eneX = Holder.GetUnitMapX(enemyUnitIndex);
     int eneY = Holder.GetUnitMapY(enemyUnitIndex);
     int[] mapCanActionCurPos = UtilMap.GenCanActionMap(eneX, eneY, range);
-    var ovler = GetOverlapValidPos(mapCanMoveMaxPos, mapCanActionCurPos);
-    if (0 < ovler.Count) {
+    var overlap = GetOverlapValidPos(mapCanMoveMaxPos, mapCanActionCurPos);
+    if (0 < overlap.Count) {
      int dis = GetDistance(unitX, unitY, eneX, eneY);
-     if (dis < minDistace) {
-      minDistace = dis;
+     if (dis < minDistance) {
+      minDistance = dis;
       targetUnitIndex = enemyUnitIndex;
      }
     }
@@ -440,12 +440,12 @@ namespace SceneWar
    int[] mapCanActionCurPos = UtilMap.GenCanActionMap(eneX, eneY, range); // 行動可能範囲
    // After reversal, cells farther out in the action range score higher.
    mapCanActionCurPos = ReverseMap(mapCanActionCurPos);
-   var ovler = GetOverlapValidPos(mapCanMoveMaxPos, mapCanActionCurPos);  // 敵の行動可能範囲 と コンピュータの移動可能範囲 が重なる場所
+   var overlap = GetOverlapValidPos(mapCanMoveMaxPos, mapCanActionCurPos);  // 敵の行動可能範囲 と コンピュータの移動可能範囲 が重なる場所
    int minPower = -1;
    int minDis   = PowerMax;
    int resX = -1;
    int resY = -1;
-   foreach(var v in ovler) {
+   foreach(var v in overlap) {
     int power = mapCanActionCurPos[v.x+v.y*mapW];
     // A higher value always wins; at an equal value the distance decides, and among equal cells
     // the last one in the overlap wins. If the overlap is empty, resX and resY stay -1.
