@@ -441,7 +441,7 @@ namespace SceneWar
    // After reversal, cells farther out in the action range score higher.
    mapCanActionCurPos = ReverseMap(mapCanActionCurPos);
    var overlap = GetOverlapValidPos(mapCanMoveMaxPos, mapCanActionCurPos);  // 敵の行動可能範囲 と コンピュータの移動可能範囲 が重なる場所
-   int minPower = -1;
+   int maxPower = -1;
    int minDis   = PowerMax;
    int resX = -1;
    int resY = -1;
@@ -449,10 +449,10 @@ namespace SceneWar
     int power = mapCanActionCurPos[v.x+v.y*mapW];
     // A higher value always wins; at an equal value the distance decides, and among equal cells
     // the last one in the overlap wins. If the overlap is empty, resX and resY stay -1.
-    if (minPower <= power) {
+    if (maxPower <= power) {
      int dis = GetDistance(unitX, unitY, v.x, v.y);
-     if (minPower < power || dis <= minDis) {
-      minPower = power;
+     if (maxPower < power || dis <= minDis) {
+      maxPower = power;
       minDis = dis;
       resX = v.x;
       resY = v.y;
