@@ -92,10 +92,10 @@ namespace SceneWar {
 
           if (useAwayCost) {
             int curLand = curTable[x + y * w];
-            int nextLang = curTable[x_ + y_ * w];
+            int nextLand = curTable[x_ + y_ * w];
             // Away is added only when crossing between land kinds that differ; it is looked up by
             // the land being left, and a missing key throws.
-            if (!SquareCheck.CheckSame(curLand, nextLang)) {
+            if (!SquareCheck.CheckSame(curLand, nextLand)) {
               int away = awayTable[curLand];
               nextCost += away;
             }
@@ -202,8 +202,8 @@ namespace SceneWar {
         costAction[i] = dicFar[curNum];
       }
 
-      int starNum = cost[startX + startY * w];
-      costAction[startX + startY * w] = dicNear[starNum];
+      int startNum = cost[startX + startY * w];
+      costAction[startX + startY * w] = dicNear[startNum];
 
       for (int i = 0; i < 4; i++) {
         int dirX = startX + s_xDirTable[i];
