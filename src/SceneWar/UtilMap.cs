@@ -435,9 +435,9 @@ namespace SceneWar {
       for (int c = 0; c < num; c++) {
           nodeRouteList.Add(new Vector2Int(x, y));
 
-        int minX = Blank;
-        int minY = Blank;
-        int minN = Blank;
+        int maxX = Blank;
+        int maxY = Blank;
+        int maxN = Blank;
 
         for (int i = 0; i < 4; i++) {
             int x_ = x + s_xDirTable[i];
@@ -447,19 +447,19 @@ namespace SceneWar {
           int next = map[x_ + y_ * w];
           // Only strictly higher values count; on a tie, the first direction found is kept.
           if(next <= now) { continue; }
-          if(next <= minN) { continue; }
+          if(next <= maxN) { continue; }
 
-          minN = next;
-          minX = x_;
-          minY = y_;
+          maxN = next;
+          maxX = x_;
+          maxY = y_;
         }
 
         // No higher neighbour means the peak, the mover's start, has been reached.
-        if(minN == Blank) { break; }
+        if(maxN == Blank) { break; }
 
-        x = minX;
-        y = minY;
-        now = minN;
+        x = maxX;
+        y = maxY;
+        now = maxN;
       }
 
       nodeRouteList.Reverse();
