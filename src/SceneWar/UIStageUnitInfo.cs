@@ -481,8 +481,6 @@ namespace SceneWar {
 		public void Init(UserDataStageUnitItem userUnit) {
 			// --------------------
 			string unitId = userUnit.GetUnitId();
-			int mapX = userUnit.MapX;
-			int mapY = userUnit.MapY;
 
 			// --------------------
 			// unit本体
@@ -707,8 +705,6 @@ namespace SceneWar {
 		public void InitLeader() {
 			_panelLeader = this.InitSpriteRenderer("PanelLeader", _pathLeader);
 
-			float scale = _panelLeader.sprite.pixelsPerUnit;
-
 			int posX = -baseWH/2 +(baseWH*3/8)/2;
 			int posY = baseWH/2 - (baseWH*3/8)/2;
 			_panelLeader.transform.localPosition = new Vector3(posX, posY, 0);
@@ -719,7 +715,6 @@ namespace SceneWar {
 				return;
 			}
 
-			UserDataStageUnitItem userUnit = Holder.GetUserUnit(unitIndex);
 			bool isLeader = Holder.GetResolveUnitIsLeader(unitIndex);
 
 			if (isLeader != _panelLeader.gameObject.activeSelf) {

@@ -233,7 +233,6 @@ namespace SceneWar {
       int h = Holder.StageLand.MapH;
 
       AppDataMap appDataMap = Holder.AppDataMap;
-      List<UserDataStageUnitItem> dataList = Holder.UserData.StageUnit.Data;
 
       int size = cost.Length;
 
@@ -314,7 +313,6 @@ namespace SceneWar {
       int h = Holder.StageLand.MapH;
 
       AppDataMap appDataMap = Holder.AppDataMap;
-      List<UserDataStageUnitItem> dataList = Holder.UserData.StageUnit.Data;
 
       int size = cost.Length;
 
