@@ -612,15 +612,14 @@ namespace SceneWar {
 				// transparent. Deeper children are not faded.
 				this.transform.localScale = new Vector3(1+rateEase, 1+rateEase, 1);
 				foreach (Transform transform in this.transform) {
-					Component comp = transform;
-					SpriteRenderer spriteRenderer = comp.GetComponent<SpriteRenderer>();
+					SpriteRenderer spriteRenderer = transform.GetComponent<SpriteRenderer>();
 					if (spriteRenderer) {
 						Color col = spriteRenderer.color;
 						col.a = (1-rateEase);
 						spriteRenderer.color = col;
 					}
 
-					Image imageRenderer = comp.GetComponent<Image>();
+					Image imageRenderer = transform.GetComponent<Image>();
 					if (imageRenderer) {
 						Color col = imageRenderer.color;
 						col.a = (1-rateEase);
