@@ -153,13 +153,13 @@ namespace SceneWar
             float t = (float)System.Math.Sin(System.Math.PI * timePer);
             // Multiplying by 1.2 and clamping holds full opacity near the peak. For example, t=0.9
             // gives 1.08, clamped to 1.
-            float cgAlfa = TalroTix.Util.MinMax(0, t * 1.2f, 1);
-            this.GetComponent<CanvasGroup>().alpha = cgAlfa;
+            float cgAlpha = TalroTix.Util.MinMax(0, t * 1.2f, 1);
+            this.GetComponent<CanvasGroup>().alpha = cgAlpha;
             Color colorUnit = _uiImageUnit.GetComponent<UnityEngine.UI.Image>().color;
             // The unit image uses a steeper factor of 1.8, so it stays fully opaque longer than
             // the panel.
-            float unitImageAlfa = cgAlfa = TalroTix.Util.MinMax(0, t * 1.8f, 1); ;
-            _uiImageUnit.GetComponent<UnityEngine.UI.Image>().color = new Color(colorUnit.r, colorUnit.g, colorUnit.b, unitImageAlfa);
+            float unitImageAlpha = cgAlpha = TalroTix.Util.MinMax(0, t * 1.8f, 1); ;
+            _uiImageUnit.GetComponent<UnityEngine.UI.Image>().color = new Color(colorUnit.r, colorUnit.g, colorUnit.b, unitImageAlpha);
         }
 
         /// <summary>
@@ -363,9 +363,9 @@ namespace SceneWar
                     float _time = ((Time.time - _timeStart) / 0.15f) + ((10f * i) / this._frontLen);
                     float deg = (float)System.Math.Sin(2f * System.Math.PI * _time);
                     // Maps the sine range -1..1 onto alpha 0..1.
-                    float alfa = TalroTix.Util.MinMax(0, (deg + 1) * 0.5f, 1);
+                    float alpha = TalroTix.Util.MinMax(0, (deg + 1) * 0.5f, 1);
                     Color col = _frontUIImageList[i].GetComponent<UnityEngine.UI.Image>().color;
-                    _frontUIImageList[i].GetComponent<UnityEngine.UI.Image>().color = new Color(col.r, col.g, col.b, alfa);
+                    _frontUIImageList[i].GetComponent<UnityEngine.UI.Image>().color = new Color(col.r, col.g, col.b, alpha);
                 }
             }
         }
