@@ -158,7 +158,7 @@ namespace SceneWar
             Color colorUnit = _uiImageUnit.GetComponent<UnityEngine.UI.Image>().color;
             // The unit image uses a steeper factor of 1.8, so it stays fully opaque longer than
             // the panel.
-            float unitImageAlpha = cgAlpha = TalroTix.Util.MinMax(0, t * 1.8f, 1); ;
+            float unitImageAlpha = TalroTix.Util.MinMax(0, t * 1.8f, 1);
             _uiImageUnit.GetComponent<UnityEngine.UI.Image>().color = new Color(colorUnit.r, colorUnit.g, colorUnit.b, unitImageAlpha);
         }
 
