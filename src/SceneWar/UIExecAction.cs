@@ -344,7 +344,7 @@ namespace SceneWar
                 // 回転する
                 if (this._actionEffect.Move == Game.AppDataActionEffectItem.MoveRotate)
                 {
-                    Quaternion qua = (_frontUIImageList[i].transform).rotation;
+                    Quaternion qua = _frontUIImageList[i].transform.rotation;
                     Vector3 angle = qua.eulerAngles;
                     // subにreverseが設定されていれば、逆方向に回す。
                     int reverse = 1;
@@ -353,7 +353,7 @@ namespace SceneWar
                     // MoveSubReverse flips the direction.
                     float verticalVectorAngle = timeDelta * (360 * 3f + 360 * 3f * i / this._frontLen);
                     angle.z += verticalVectorAngle * -1 * reverse;
-                    (_frontUIImageList[i].transform).rotation = Quaternion.Euler(angle);
+                    _frontUIImageList[i].transform.rotation = Quaternion.Euler(angle);
                 }
 
                 //点滅する
