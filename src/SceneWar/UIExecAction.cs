@@ -291,10 +291,10 @@ namespace SceneWar
         public void AnimFrontEffect(float timeDelta)
         {
             // RToL = Right To Left
-            bool isRTL = (this._actionEffect.Direction == Game.AppDataActionEffectItem.DirectionLToR);
-            bool isLTR = (this._actionEffect.Direction == Game.AppDataActionEffectItem.DirectionRToL);
-            bool isU2D = (this._actionEffect.Direction == Game.AppDataActionEffectItem.DirectionUp);
-            bool isD2U = (this._actionEffect.Direction == Game.AppDataActionEffectItem.DirectionDown);
+            bool isLTR = (this._actionEffect.Direction == Game.AppDataActionEffectItem.DirectionLToR);
+            bool isRTL = (this._actionEffect.Direction == Game.AppDataActionEffectItem.DirectionRToL);
+            bool isD2U = (this._actionEffect.Direction == Game.AppDataActionEffectItem.DirectionUp);
+            bool isU2D = (this._actionEffect.Direction == Game.AppDataActionEffectItem.DirectionDown);
 
             for (int i = 0; i < this._frontLen; i++)
             {
@@ -304,19 +304,19 @@ namespace SceneWar
                 // Speed grows with the index, from 1× up to just under 2× of 1.3 screen widths per
                 // second, so the images spread apart.
                 float adjPos = timeDelta * 1.3f * EllaVik.UtilUI.ScreenW * (1 + 1f * i / this._frontLen);
-                if (isRTL)
+                if (isLTR)
                 {
                     posX += adjPos * 1;
                 }
-                if (isLTR)
+                if (isRTL)
                 {
                     posX += adjPos * -1;
                 }
-                if (isU2D)
+                if (isD2U)
                 {
                     posY += adjPos * 1;
                 }
-                if (isD2U)
+                if (isU2D)
                 {
                     posY += adjPos * -1;
                 }
