@@ -20,11 +20,11 @@ namespace SceneWar
             base.Init(canvasName);
             InitIcon(this._pathImageIcon);
             SetScale(this._buttonW, this._buttonH);
-            RectTransform rr = base.GetComponent<Image>().rectTransform;
-            Vector2 vector = rr.sizeDelta;
+            RectTransform rt = base.GetComponent<Image>().rectTransform;
+            Vector2 vector = rt.sizeDelta;
             // Places the button by its own size after scaling, so it sits a margin in from the
             // bottom-right corner.
-            rr.localPosition = EllaVik.UtilPos.RightBottom(vector.x, vector.y, this._marginX, this._marginY);
+            rt.localPosition = EllaVik.UtilPos.RightBottom(vector.x, vector.y, this._marginX, this._marginY);
         }
     }
 

@@ -19,9 +19,9 @@ namespace SceneWar
             Canvas canvas = EllaVik.UtilUI.InitCanvas(canvasName);
             this.transform.SetParent(canvas.transform, false);
             InitBG();
-            RectTransform rr = base.GetComponent<Image>().rectTransform;
-            Vector2 vector = rr.sizeDelta;
-            rr.localPosition = EllaVik.UtilPos.RightTop(vector.x, vector.y, this._marginX, this._marginY);
+            RectTransform rt = base.GetComponent<Image>().rectTransform;
+            Vector2 vector = rt.sizeDelta;
+            rt.localPosition = EllaVik.UtilPos.RightTop(vector.x, vector.y, this._marginX, this._marginY);
             Vector3[] poss = new Vector3[]
             {
                 Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero,
@@ -78,13 +78,13 @@ namespace SceneWar
         /// </summary>
         public void UpdateRangePoints()
         {
-            RectTransform rr = base.GetComponent<Image>().rectTransform;
-            Vector2 vector = rr.sizeDelta;
+            RectTransform rt = base.GetComponent<Image>().rectTransform;
+            Vector2 vector = rt.sizeDelta;
             int rangeW = this._minMapUnit * this._minMapRangeW;
             int rangeH = this._minMapUnit * this._minMapRangeH;
             // Origin of tile (0,0) on the minimap: its lower-left corner plus the one-tile border.
-            float minmapMarginX = rr.localPosition.x - vector.x / 2 + this._minMapUnit;
-            float minmapMarginY = rr.localPosition.y - vector.y / 2 + this._minMapUnit;
+            float minmapMarginX = rt.localPosition.x - vector.x / 2 + this._minMapUnit;
+            float minmapMarginY = rt.localPosition.y - vector.y / 2 + this._minMapUnit;
             int adjMapW = Game.Holder.StageLand.MapW - this._minMapRangeW;
             int adjMapH = Game.Holder.StageLand.MapH - this._minMapRangeH;
 
