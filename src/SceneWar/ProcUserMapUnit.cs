@@ -60,7 +60,7 @@ namespace SceneWar
         {
             // The toast is shown only when no unit of the current player has finished acting, that
             // is, at the start of that player's turn.
-            bool flg = false;
+            bool isAnyActionEnd = false;
             int player = Game.Holder.UserData.StageState.Player;
             for (int i = 0; i < Game.Holder.GetUserUnitLen(); i++)
             {
@@ -68,16 +68,16 @@ namespace SceneWar
                 {
                     if (Game.Holder.GetUnitIsActionEnd(i))
                     {
-                        flg = true;
+                        isAnyActionEnd = true;
                         break;
                     }
                 }
             }
-            if (!flg)
+            if (!isAnyActionEnd)
             {
-                EllaVik.UIToast ins = new GameObject("UIToast").AddComponent<EllaVik.UIToast>();
+                EllaVik.UIToast toast = new GameObject("UIToast").AddComponent<EllaVik.UIToast>();
                 string s = Game.UtilLang.Find(Game.AppLangKey.War_ProcUserMapUnit_ToastExecFirst);
-                await ins.Show(s);
+                await toast.Show(s);
             }
         }
         /// <summary>
