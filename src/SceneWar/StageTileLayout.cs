@@ -52,8 +52,8 @@ namespace SceneWar
    }
   }
   static public void SetTilesOne(Tilemap tilemap, int[] data, Tile[] tileArr, int x, int y, int mapW, int mapH, int mapTilesetW) {
-   int ox = x / 2;
-   int oy = y / 2;
+   int ox = x / Per;
+   int oy = y / Per;
    var squareNinePos = SquareCheck.GetPos(ox, oy, mapW, mapH);
    var squareNine    = SquareCheck.GetArrParam(squareNinePos, data);
    var same          = SquareCheck.CheckSameCenter(squareNine);
