@@ -65,7 +65,7 @@ namespace SceneWorld
             // The debug mode replaces both lists together, so every path drawn still has fields at
             // both ends.
             var fieldList = UtilWorldMap.GetEnableFieldList(Holder.AppDataWorld);
-            var connectionList = UtilWorldMap.GetEnableField(fieldList);
+            var connectionList = UtilWorldMap.GetEnableConnectionList(fieldList);
             if (_isDebugAllField)
             {
                 fieldList = Holder.AppDataWorld.GetVisibleFieldList();

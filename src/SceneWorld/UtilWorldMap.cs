@@ -61,7 +61,7 @@ namespace SceneWorld
         }
 
         // 指定可能なエリアの接続先の一覧.
-        public static List<AppDataWorldConnection> GetEnableField(List<AppDataWorldField> enableField)
+        public static List<AppDataWorldConnection> GetEnableConnectionList(List<AppDataWorldField> enableField)
         {
             List<AppDataWorldConnection> enableConnection = new List<AppDataWorldConnection>();
             // A connection is kept only when both ends are in the list of enabled fields passed in.
