@@ -58,8 +58,6 @@ namespace SceneWorld
             transform.localPosition = new Vector3(s_x, s_y, 0);
             canvasBG.sortingOrder = _sortingOrderBG;
 
-            var scaler = canvasBG.GetComponent<CanvasScaler>();
-
             InitBG(_pathImageBg);
 
             // The debug mode replaces both lists together, so every path drawn still has fields at
