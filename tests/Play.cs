@@ -15,6 +15,9 @@ public static class Play
     /// <summary>A fresh data folder (no SaveData) and the user data loaded from it, then the scene.</summary>
     public static string Start(string scene, string dataDir = null)
     {
+        // The tests share one engine and run in any order: the last test's music fades (0.5 + 0.3 + 4 s at
+        // most) run out first, or they would change the music this test starts.
+        Engine.Wait(5);
         dataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(dataDir, "src"));
         Application.dataPath = Path.Combine(dataDir, "src");
