@@ -69,7 +69,7 @@ namespace SceneCummon {
     //-----------------------------------------------------------------------------------
     // 言語通知受信機能
     //-----------------------------------------------------------------------------------
-    public static void SubscriveUpdate(string key, Action callback) {
+    public static void SubscribeUpdate(string key, Action callback) {
       // Dictionary.Add throws if the key is already present, so each subscriber must use a unique
       // key and unsubscribe before subscribing again.
       callbackDic.Add(key, callback);
@@ -78,7 +78,7 @@ namespace SceneCummon {
     //-----------------------------------------------------------------------------------
     // 言語通知解除（シーン終了時） / 同じシーンで複数持つ場合は呼ぶ必要なし
     //-----------------------------------------------------------------------------------
-    public static void UnSubscriveUpdate(string key) {
+    public static void UnSubscribeUpdate(string key) {
       callbackDic.Remove(key);
     }
 

@@ -28,7 +28,7 @@ public class UITextButtonTrial : EllaVik.UITextButton {
     }
 
     // 言語変更通知に反応
-    LangManagement.SubscriveUpdate(_langUpdateKey, () => {
+    LangManagement.SubscribeUpdate(_langUpdateKey, () => {
       AutoText();
       AutoSize();
       AutoPos();
@@ -70,7 +70,7 @@ public class UITextButtonTrial : EllaVik.UITextButton {
   //-----------------------------------------------------------------------------------
   void OnDestroy() {
     // Removing the key keeps the static dictionary from calling into a destroyed object.
-    LangManagement.UnSubscriveUpdate(_langUpdateKey);
+    LangManagement.UnSubscribeUpdate(_langUpdateKey);
   }
 
   string _langUpdateKey = "UITextButtonTrial";

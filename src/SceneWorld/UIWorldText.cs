@@ -78,7 +78,7 @@ namespace SceneWorld
             // changes.
             UpdateText();
 
-            LangManagement.SubscriveUpdate(_langUpdateKey, () =>
+            LangManagement.SubscribeUpdate(_langUpdateKey, () =>
             {
                 UpdateText();
             });
@@ -96,7 +96,7 @@ namespace SceneWorld
         {
             // This must use the same key as the subscription in Start, or the callback would keep
             // referring to the destroyed texts.
-            LangManagement.UnSubscriveUpdate(_langUpdateKey);
+            LangManagement.UnSubscribeUpdate(_langUpdateKey);
         }
 
         private void Update()
